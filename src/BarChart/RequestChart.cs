@@ -46,7 +46,7 @@ namespace BarChart
            {
                RequestTick(ref data);
            }
-           if( sInterval == "D")
+           if( sInterval == "D" || sInterval == "W" || sInterval == "M")
            {
                RequestHistory(ref data);
            }

@@ -29,6 +29,9 @@ namespace EDS
       [DllImport("User32", EntryPoint = "SendMessage")]
       public static extern int SendMessage(IntPtr hWnd, int Msg, int wParam, ref CopyDataStruct lParam );
 
+        // The callback that EnumWindows calls once for each top-level window.
+        public delegate bool IECallback(int hWnd, int lParam);
+
         [DllImport("User32", EntryPoint = "EnumWindows")]
         public static extern int EnumWindows(IECallback callback, int lParam);
 
@@ -1297,18 +1300,18 @@ namespace EDS
           sym.sOpenInt = prior.OpenInterest.ToString(us_format);
         }
 
-        // Sets Chg to blank for $INX
-        if (sym.sSymbol == "$INX")
-        {
-          sym.sChange = "";
-        }
-
         sym.sHigh = combined.High.ToString(us_format);
         sym.sLow = combined.Low.ToString(us_format);
         sym.sLast = combined.Last.ToString(us_format);
         sym.sAsk = quote.Ask.ToString(us_format);
         sym.sBid = quote.Bid.ToString(us_format);
         sym.sChange = combined.Change.ToString(us_format);
+
+        // Sets Chg to blank for $INX
+        if (sym.sSymbol == "$INX")
+        {
+          sym.sChange = "";
+        }
 
         sym.sBidSize = quote.BidSize.ToString(us_format);
         sym.sAskSize = quote.AskSize.ToString(us_format);
@@ -1527,7 +1530,8 @@ namespace EDS
     private void button2_Click(object sender, EventArgs e)
     {
         // The combo box handle goes through lParam so the static callback can find the box to
-        // fill. Entries are appended, not cleared first.
+        // fill. The box is cleared first, so each window is listed once.
+        cmbHandles.Items.Clear();
         hEnum = cmbHandles.Handle;
         NativeMethods.EnumWindows(EnumWindowCallback, (int)hEnum);
     }

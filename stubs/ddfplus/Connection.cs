@@ -1,0 +1,65 @@
+// Stand-in: a replacement for the ddfplus client library's Connection, written from what EDS calls.
+// It holds the login and the settings that the Client reads, and tells each connect and disconnect.
+using System;
+using System.Collections;
+using System.Diagnostics;
+
+namespace ddfplus
+{
+    public static class Connection
+    {
+        public delegate void StatusChangeEventHandler(object sender, ddfplus.Net.StatusChangeEventArgs e);
+
+        public static event StatusChangeEventHandler StatusChange;
+
+        public static string Username;
+        public static string Password;
+
+        // Settings by name: traceinfo, traceerrors and tracewarnings turn on the Client's tracing.
+        public static Hashtable Properties = new Hashtable();
+
+        internal static void OnStatusChange(object sender, string sStatus)
+        {
+            Trace("traceinfo", "Status: " + sStatus);
+            StatusChangeEventHandler handler = StatusChange;
+            if (handler != null)
+            {
+                handler(sender, new ddfplus.Net.StatusChangeEventArgs(sStatus));
+            }
+        }
+
+        // Writes through System.Diagnostics.Trace when the setting of that name is true.
+        internal static void Trace(string sSetting, string sMessage)
+        {
+            if (!(Properties[sSetting] is bool) || !(bool)Properties[sSetting])
+            {
+                return;
+            }
+            if (sSetting == "traceerrors")
+            {
+                System.Diagnostics.Trace.TraceError("ddfplus: " + sMessage);
+            }
+            else if (sSetting == "tracewarnings")
+            {
+                System.Diagnostics.Trace.TraceWarning("ddfplus: " + sMessage);
+            }
+            else
+            {
+                System.Diagnostics.Trace.TraceInformation("ddfplus: " + sMessage);
+            }
+        }
+    }
+}
+
+namespace ddfplus.Net
+{
+    public class StatusChangeEventArgs : EventArgs
+    {
+        public string NewStatus;
+
+        public StatusChangeEventArgs(string sStatus)
+        {
+            NewStatus = sStatus;
+        }
+    }
+}
