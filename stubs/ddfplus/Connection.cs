@@ -2,7 +2,8 @@
 // It holds the login and the settings that the Client reads, and tells each connect and disconnect.
 using System;
 using System.Collections;
-using System.Diagnostics;
+using System.Collections.Concurrent;
+using System.Threading;
 
 namespace ddfplus
 {
@@ -28,24 +29,39 @@ namespace ddfplus
             }
         }
 
-        // Writes through System.Diagnostics.Trace when the setting of that name is true.
+        static BlockingCollection<Action> traces;
+
+        // Writes through System.Diagnostics.Trace when the setting of that name is true. The writes
+        // go out from a thread of their own: a listener that hands its text to the UI thread
+        // (MyTraceListener) holds Trace's lock while that thread appends it, so a caller on the UI
+        // thread must not wait for that lock.
         internal static void Trace(string sSetting, string sMessage)
         {
             if (!(Properties[sSetting] is bool) || !(bool)Properties[sSetting])
             {
                 return;
             }
+            lock (Properties)
+            {
+                if (traces == null)
+                {
+                    traces = new BlockingCollection<Action>();
+                    Thread writer = new Thread(() => { foreach (Action a in traces.GetConsumingEnumerable()) { try { a(); } catch (Exception) { } } });
+                    writer.IsBackground = true;
+                    writer.Start();
+                }
+            }
             if (sSetting == "traceerrors")
             {
-                System.Diagnostics.Trace.TraceError("ddfplus: " + sMessage);
+                traces.Add(() => System.Diagnostics.Trace.TraceError("ddfplus: " + sMessage));
             }
             else if (sSetting == "tracewarnings")
             {
-                System.Diagnostics.Trace.TraceWarning("ddfplus: " + sMessage);
+                traces.Add(() => System.Diagnostics.Trace.TraceWarning("ddfplus: " + sMessage));
             }
             else
             {
-                System.Diagnostics.Trace.TraceInformation("ddfplus: " + sMessage);
+                traces.Add(() => System.Diagnostics.Trace.TraceInformation("ddfplus: " + sMessage));
             }
         }
     }
