@@ -190,6 +190,15 @@ namespace EDS.Tests
 
         public new void Dispose()
         {
+            // Off the UI thread: a trace that is being written holds Trace's lock until the UI
+            // thread has appended it.
+            foreach (TraceListener l in new ArrayList(Trace.Listeners))
+            {
+                if (l.GetType().Name == "MyTraceListener")
+                {
+                    Trace.Listeners.Remove(l);
+                }
+            }
             Ui.Run(() =>
             {
                 // Closing the main form would end the program, and its timers with it.
@@ -199,13 +208,6 @@ namespace EDS.Tests
                 {
                     typeof(Form1).GetField("bConfirmExit", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, false);
                     Close();
-                }
-                foreach (TraceListener l in new ArrayList(Trace.Listeners))
-                {
-                    if (l.GetType().Name == "MyTraceListener")
-                    {
-                        Trace.Listeners.Remove(l);
-                    }
                 }
             });
         }
