@@ -16,15 +16,17 @@ namespace EDS.Tests
             Windows windows = new Windows("Ensign");
             Servers.Write("quotes.txt",
                 "quote symbol=\"ESZ6\" name=\"E-Mini S&amp;P 500\" flag=\"S\" bid=\"6050.25\" ask=\"6050.5\" bidsize=\"12\" asksize=\"9\" timestamp=\"2026-12-14 10:15:00\" record=\"2\" subrecord=\"8\" combined.open1=\"6041.75\" combined.high=\"6055\" combined.low=\"6038.5\" combined.last=\"6050.25\" combined.change=\"8.5\" combined.close1=\"6041.75\" combined.close2=\"6050\" combined.volume=\"154210\" combined.lastsize=\"3\" previous.openinterest=\"2210345\"",
+                "quote symbol=\"$INX\" name=\"S&amp;P 500 Index\" bid=\"1\" combined.open1=\"6021.4\" combined.last=\"6027.33\" combined.change=\"5.93\"",
                 "quote symbol=\"NQZ6\" name=\"E-Mini Nasdaq\" combined.last=\"21000\"");
             using (Eds eds = Eds.Open())
             {
                 Ui.Run(() => eds.Get<CheckBox>("cbShowData").Checked = true);
-                eds.Command("C _,ENuser,secret,acct,1\r\nL -ESZ6");
-                Assert.True(eds.WaitFor(() => windows.Received(0).Contains("Q=-ESZ6")));
+                eds.Command("C _,ENuser,secret,acct,1\r\nL -ESZ6,-$INX");
+                Assert.True(eds.WaitFor(() => windows.Received(0).Contains("Q=-ESZ6") && windows.Received(0).Contains("Q=-$INX")));
 
                 string sent = windows.Received(0);
                 Assert.Contains("[7] U=1797246900\r\nQ=-ESZ6,6050.25,8.5,6041.75,6055,6038.5,6041.75,6050,6050.25,6050.5,12,9,154210,3,2210345,E-Mini S&P 500\r\n", sent);
+                Assert.Contains("[7] Q=-$INX,6027.33,,6021.4,0,0,0,,,,,,0,0,,S&P 500 Index\r\n", sent);
                 Assert.DoesNotContain("NQZ6", sent);
                 Assert.Equal("secret", eds.Box("edtPassword"));
                 Assert.Equal("ENuser", ddfplus.Connection.Username);
