@@ -16,7 +16,7 @@ namespace ddfplus
         public static string Username;
         public static string Password;
 
-        // Settings by name: traceinfo, traceerrors and tracewarnings turn on the Client's tracing.
+        // Settings by name: traceinfo and traceerrors turn on the Client's tracing.
         public static Hashtable Properties = new Hashtable();
 
         internal static void OnStatusChange(object sender, string sStatus)
@@ -29,35 +29,30 @@ namespace ddfplus
             }
         }
 
-        static BlockingCollection<Action> traces;
+        // The writes go out from a thread of their own: a listener that hands its text to the UI
+        // thread (MyTraceListener) holds Trace's lock while that thread appends it, so a caller on
+        // the UI thread must not wait for that lock.
+        static readonly BlockingCollection<Action> traces = StartTraces();
 
-        // Writes through System.Diagnostics.Trace when the setting of that name is true. The writes
-        // go out from a thread of their own: a listener that hands its text to the UI thread
-        // (MyTraceListener) holds Trace's lock while that thread appends it, so a caller on the UI
-        // thread must not wait for that lock.
+        static BlockingCollection<Action> StartTraces()
+        {
+            BlockingCollection<Action> queue = new BlockingCollection<Action>();
+            Thread writer = new Thread(() => { foreach (Action a in queue.GetConsumingEnumerable()) { try { a(); } catch (Exception) { } } });
+            writer.IsBackground = true;
+            writer.Start();
+            return queue;
+        }
+
+        // Writes through System.Diagnostics.Trace when the setting of that name is true.
         internal static void Trace(string sSetting, string sMessage)
         {
             if (!(Properties[sSetting] is bool) || !(bool)Properties[sSetting])
             {
                 return;
             }
-            lock (Properties)
-            {
-                if (traces == null)
-                {
-                    traces = new BlockingCollection<Action>();
-                    Thread writer = new Thread(() => { foreach (Action a in traces.GetConsumingEnumerable()) { try { a(); } catch (Exception) { } } });
-                    writer.IsBackground = true;
-                    writer.Start();
-                }
-            }
             if (sSetting == "traceerrors")
             {
                 traces.Add(() => System.Diagnostics.Trace.TraceError("ddfplus: " + sMessage));
-            }
-            else if (sSetting == "tracewarnings")
-            {
-                traces.Add(() => System.Diagnostics.Trace.TraceWarning("ddfplus: " + sMessage));
             }
             else
             {
