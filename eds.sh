@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Builds EDS.exe, the stand-ins in stubs/ and the tests, installing Mono and Xvfb where missing.
 #   bash eds.sh test    builds everything and runs the tests
-#   bash eds.sh start   starts the stand-in server on stubs/data and EDS.exe beside it
+#   bash eds.sh start [E10]   starts the stand-in server on stubs/data and EDS.exe beside it,
+#                             through the Ensign stand-in, which sends it the lines typed here
 set -eo pipefail
 cd "$(dirname "$0")"
 root=$(pwd)
@@ -45,7 +46,9 @@ case "$1" in
     exit $status
     ;;
   start)
-    build
+    # The builds read nothing of what is typed or piped: all of it goes to the Ensign stand-in.
+    build </dev/null
+    dotnet build stubs/ensign/Ensign.csproj -c Release -nologo -v q </dev/null
     export DDFPLUS_SERVER=127.0.0.1:7500 http_proxy=http://127.0.0.1:7501/
     export EDS_WINDOWS="${EDS_WINDOWS:-$root/bin/windows}"
     mkdir -p "$EDS_WINDOWS"
@@ -53,10 +56,10 @@ case "$1" in
     server=$!
     trap 'kill $server' EXIT
     cd bin
-    display mono EDS.exe
+    display mono Ensign.exe "${@:2}"
     ;;
   *)
-    echo "usage: bash eds.sh test|start" >&2
+    echo "usage: bash eds.sh test|start [E10]" >&2
     exit 2
     ;;
 esac
