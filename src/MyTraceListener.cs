@@ -69,12 +69,12 @@ class MyTraceListener : System.Diagnostics.TraceListener
         if (output.InvokeRequired)
         {
             // Called in non-UI thread.
-            output.Invoke(new AppendTextHandler(output.AppendText), myMessage + AMessage + "\n");
+            output.Invoke(new AppendTextHandler(output.AppendText), myMessage + AMessage + "\r\n");
         }
         else
         {
             // Called in UI thread.
-            output.AppendText(myMessage + AMessage + "\n");
+            output.AppendText(myMessage + AMessage + "\r\n");
         }
     }
 }

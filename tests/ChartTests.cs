@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Net;
 using System.Text;
 using BarChart;
 using Xunit;
@@ -47,7 +48,7 @@ namespace EDS.Tests
         {
             Servers.Write("ticks.csv", "ESZ6,2026-12-13 23:59:59,1,1", "ESZ6,2026-12-14 09:30:00,1.5,3",
                 "ESZ6,2026-12-14 09:30:02,1.75,1", "ESZ6,2026-12-15 09:30:00,2,1", "ESZ6,2026-12-16 09:30:00,3,1");
-            Queue data = Chart("T", new DateTime(2026, 12, 14, 9, 0, 0), new DateTime(2026, 12, 15, 18, 0, 0));
+            Queue data = Chart("T", new DateTime(2026, 12, 14, 18, 0, 0), new DateTime(2026, 12, 15, 17, 0, 0));
             Assert.Equal(new object[] { "R=-ESZ6,T\r\n" + Row(new DateTime(2026, 12, 14, 9, 30, 0), "1.5,3")
                 + Row(new DateTime(2026, 12, 14, 9, 30, 2), "1.75,1") + Row(new DateTime(2026, 12, 15, 9, 30, 0), "2,1") + "z=\r\n" }, data.ToArray());
         }
@@ -61,6 +62,33 @@ namespace EDS.Tests
             Queue data = Chart(interval, new DateTime(2026, 12, 10), new DateTime(2026, 12, 11));
             Assert.Equal(new object[] { "R=-ESZ6," + interval + "\r\n" + Row(new DateTime(2026, 12, 10), "1,2,0.5,1.5,100")
                 + Row(new DateTime(2026, 12, 11), "1.5,2.5,1,2,0") + "z=\r\n" }, data.ToArray());
+        }
+
+        [Theory]
+        [InlineData("1")]
+        [InlineData("D")]
+        public void AFailedRequestStillEndsItsChart(string interval)
+        {
+            object started = Servers.Server;
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", Servers.ClosedPort());
+            try
+            {
+                Queue data = Chart(interval, new DateTime(2026, 12, 10), new DateTime(2026, 12, 11));
+                Assert.Equal(new object[] { "R=-ESZ6," + interval + "\r\nz=\r\n" }, data.ToArray());
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
+        }
+
+        [Fact]
+        public void TicksFailingOnALaterDayKeepTheEarlierDaysAndTheEnd()
+        {
+            Servers.Write("ticks.csv", "ESZ6,2026-12-14 09:30:00,1.5,3", "ESZ6,2026-12-15 09:30:00,unreadable,1");
+            Queue data = Chart("T", new DateTime(2026, 12, 14, 9, 0, 0), new DateTime(2026, 12, 15, 18, 0, 0));
+            Assert.Equal(new object[] { "R=-ESZ6,T\r\n" + Row(new DateTime(2026, 12, 14, 9, 30, 0), "1.5,3") + "z=\r\n" }, data.ToArray());
         }
 
         [Fact]

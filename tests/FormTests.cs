@@ -64,7 +64,7 @@ namespace EDS.Tests
             {
                 eds.Command("L -IBM,-NQZ6");
                 Assert.True(eds.WaitFor(() => eds.Items("lbEnsign").Count == 2));
-                eds.Command("D ");
+                eds.Command("D");
                 Assert.True(eds.WaitFor(() => eds.Items("lbEnsign").Count == 0));
                 Assert.Equal("", eds.Get<ddfplus.Client>("_client").Symbols);
                 Assert.Equal("", eds.Get<SyviRel.Symbols>("symbols").GetSymbolList());

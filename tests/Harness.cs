@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -91,6 +93,16 @@ namespace EDS.Tests
             string path = Path.Combine(Path.GetTempPath(), "eds-tests-" + Guid.NewGuid().ToString("N").Substring(0, 8), name);
             Directory.CreateDirectory(path);
             return path;
+        }
+
+        // A loopback port that nothing listens on.
+        public static int ClosedPort()
+        {
+            TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            return port;
         }
 
         public static void Write(string file, params string[] lines)

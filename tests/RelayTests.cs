@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Windows.Forms;
 using Xunit;
 
@@ -31,6 +29,7 @@ namespace EDS.Tests
                 Assert.Equal("secret", eds.Box("edtPassword"));
                 Assert.Equal("ENuser", ddfplus.Connection.Username);
                 Assert.Contains("ESZ6, 2, 8, 6050.25, 8.5", eds.Box("edtLog"));
+                Assert.Contains("New Message: Logged in as ENuser\r\n", eds.Box("edtLog"));
                 Assert.True(eds.WaitFor(() => eds.Box("edtPulse").Length > 0));
                 Assert.Contains("Status Change: Connected", eds.Box("edtLog"));
             }
@@ -40,10 +39,7 @@ namespace EDS.Tests
         public void WithNoFeedServerTheLogShowsTheClientsError()
         {
             object started = Servers.Server;
-            TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
-            closed.Start();
-            int port = ((IPEndPoint)closed.LocalEndpoint).Port;
-            closed.Stop();
+            int port = Servers.ClosedPort();
             string server = Environment.GetEnvironmentVariable("DDFPLUS_SERVER");
             Environment.SetEnvironmentVariable("DDFPLUS_SERVER", "127.0.0.1:" + port);
             try

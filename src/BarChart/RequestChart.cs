@@ -101,12 +101,15 @@ namespace BarChart
 
            try
            {
-               WebClient RequestClient = new WebClient();
-               monthlydailybarchart = RequestClient.DownloadString(url);
+               using (WebClient RequestClient = new WebClient())
+               {
+                   monthlydailybarchart = RequestClient.DownloadString(url);
+               }
            }
            catch
            {
-               return;
+               // A failed download still ends the chart, with no rows.
+               monthlydailybarchart = "";
            }
 
            monthlydailybarchart += "\r\n";
@@ -237,13 +240,15 @@ namespace BarChart
                    }
                }
 
-               sBars += "z=\r\n";
-               lock (data.SyncRoot)
-               {
-                   data.Enqueue(sBars);
-               }
            }
            catch { }
+
+           // The end marker follows the rows that came, also when the request failed.
+           sBars += "z=\r\n";
+           lock (data.SyncRoot)
+           {
+               data.Enqueue(sBars);
+           }
        }
 
        private void RequestTick(ref Queue data)
@@ -260,7 +265,7 @@ namespace BarChart
            else
                return;
 
-           TimeSpan ts = dtStopDateTime - dtStartDateTime;
+           TimeSpan ts = dtStopDateTime.Date - dtStartDateTime.Date;
 
             DateTime dtLoop = new DateTime((dtStartDateTime.Year), (dtStartDateTime.Month), (dtStartDateTime.Day), 00, 00, 00); ;
            
@@ -315,13 +320,15 @@ namespace BarChart
                    }
                }
 
-               sBars += "z=\r\n";
-               lock (data.SyncRoot)
-               {
-                   data.Enqueue(sBars);
-               }
            }
            catch { }
+
+           // The end marker follows the rows that came, also when the request failed.
+           sBars += "z=\r\n";
+           lock (data.SyncRoot)
+           {
+               data.Enqueue(sBars);
+           }
        }
     }
 }

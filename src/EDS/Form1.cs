@@ -496,6 +496,11 @@ namespace EDS
     //    Sends a string to Ensign
     private void SendIt(string s)
     {
+      if (!cbSendIt.Checked)
+      {
+        return;
+      }
+
       NativeMethods.CopyDataStruct cd = new NativeMethods.CopyDataStruct();
       cd.lpData = s;
       // The length counts the characters plus the terminating null of the ANSI string, so "ABC"
@@ -557,9 +562,9 @@ namespace EDS
     //
     private DateTime GetCentralDateTimeFromUTCString(string sTime)
     {
-      // sTime is whole seconds since the Unix epoch. A fixed six hours is subtracted, with no
-      // daylight-saving adjustment. For example, 7200 is 02:00 UTC on the epoch day and comes back
-      // as 20:00 the day before, with Kind Unspecified.
+      // sTime is whole seconds since the Unix epoch. Six hours are subtracted, five in daylight
+      // saving time, as RequestChart.GetUTCTime adds them back. For example, 7200 is 02:00 UTC on
+      // the epoch day and comes back as 20:00 the day before, with Kind Unspecified.
       DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, 0);
       System.Int64 llTime;
 
@@ -567,6 +572,10 @@ namespace EDS
       dt = dt.AddSeconds(llTime);
 
       dt = dt.AddHours(-6);
+      if (dt.IsDaylightSavingTime())
+      {
+        dt = dt.AddHours(1);
+      }
       return dt;
     }
 
@@ -645,9 +654,9 @@ namespace EDS
         LogIt(s1);
 
         sCommand = s1;
-        // Drops the command letter and the separator after it. A line shorter than two characters
-        // throws here.
-        line = s1.Remove(0, 2);         // Leaves Account,Username,Password, or Symbol
+        // Drops the command letter and the separator after it. A one-letter command leaves an empty
+        // line.
+        line = s1.Remove(0, Math.Min(2, s1.Length));         // Leaves Account,Username,Password, or Symbol
 
         // Letters are case sensitive: 'S' adds and 's' removes, 'L' loads a list and 'l' is
         // ignored.
@@ -885,9 +894,9 @@ namespace EDS
         return;
       }
 
-      // The exclusion test sees the raw text. sx is only used for the emptiness check, and the
-      // untrimmed sEnsign is what gets stored and listed.
-      if (IsAnExceptionSymbol(sEnsign))
+      // The exclusion test, the table and the list see the symbol upper-cased and trimmed, as in
+      // AddSymbolList.
+      if (IsAnExceptionSymbol(sEnsign.ToUpper().Trim()))
       {
         LogIt("Not adding Exception Symbol: " + sEnsign);
         return;
@@ -900,13 +909,13 @@ namespace EDS
         return;
       }
 
-      if (lbEnsign.Items.IndexOf(sEnsign) < 0)
+      if (lbEnsign.Items.IndexOf(sx) < 0)
       {
         // The list box gains the symbol only if the table accepts it, but the subscription is
         // re-sent either way.
-        if (symbols.Add(sEnsign, sName, bIsES10))
+        if (symbols.Add(sx, sName, bIsES10))
         {
-          lbEnsign.Items.Add(sEnsign);
+          lbEnsign.Items.Add(sx);
         }
 
         string ss = symbols.GetSymbolList();
@@ -1013,8 +1022,12 @@ namespace EDS
 
       try
       {
-        LogIt(e.Description);
-        LogIt("APIClient Error: " + e.Description.ToString());
+        // Goes through the log queue, as the error event may come from another thread.
+        lock (log.SyncRoot)
+        {
+          log.Enqueue(GetTimeString() + ": " + e.Description);
+          log.Enqueue(GetTimeString() + ": APIClient Error: " + e.Description.ToString());
+        }
       }
       catch
       {
@@ -1179,8 +1192,8 @@ namespace EDS
     //
     private void lbEnsign_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
     {
-      // With items present but none selected, SelectedItem is null and the exception is rethrown.
-      if(lbEnsign.Items.Count == 0)
+      // Nothing is shown unless a symbol is selected.
+      if(lbEnsign.SelectedItem == null)
       {
         return;
       }
