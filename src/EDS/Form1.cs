@@ -896,13 +896,13 @@ namespace EDS
 
       // The exclusion test, the table and the list see the symbol upper-cased and trimmed, as in
       // AddSymbolList.
-      if (IsAnExceptionSymbol(sEnsign.ToUpper().Trim()))
+      string sx = sEnsign.ToUpper().Trim();
+      if (IsAnExceptionSymbol(sx))
       {
         LogIt("Not adding Exception Symbol: " + sEnsign);
         return;
       }
 
-      string sx = sEnsign.ToUpper().Trim();
       if (sx.Length == 0)
       {
         LogIt("Not adding NULL symbol.");
