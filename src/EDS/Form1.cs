@@ -1538,9 +1538,9 @@ namespace EDS
 
     /////////////////////////////////////
     //
-    //  button2_Click
+    //  btnEnum_Click
     //
-    private void button2_Click(object sender, EventArgs e)
+    private void btnEnum_Click(object sender, EventArgs e)
     {
         // The combo box handle goes through lParam so the static callback can find the box to
         // fill. The box is cleared first, so each window is listed once.
@@ -2008,7 +2008,7 @@ namespace EDS
       this.btnEnum.TabIndex = 91;
       this.btnEnum.Text = "Enum";
       this.btnEnum.UseVisualStyleBackColor = true;
-      this.btnEnum.Click += new System.EventHandler(this.button2_Click);
+      this.btnEnum.Click += new System.EventHandler(this.btnEnum_Click);
 
       this.label4.AutoSize = true;
       this.label4.Location = new System.Drawing.Point(596, 236);
