@@ -518,15 +518,13 @@ namespace EDS
       }
 
       string[] s1;
-      string s2;
       Int32 i;
 
       // Each entry has the form "handle [title]", built by EnumWindowCallback. If an entry's first
       // token is not an integer the whole send stops there, and later entries receive nothing.
       foreach (string line in cmbHandles.Items)
       {
-        s2 = line;              // "1234 [Ensign]"
-        s1 = s2.Split(' ');
+        s1 = line.Split(' ');   // "1234 [Ensign]"
         try
         {
           i = Convert.ToInt32(s1[0]);
@@ -816,7 +814,7 @@ namespace EDS
       bListReceived = true;
 
       string[] s = sEnsignList.Split(',');
-      string ss, sx;
+      string ss;
 
       foreach (string s1 in s)
       {
@@ -878,8 +876,7 @@ namespace EDS
       // Apply to _client.Symbols
       {
         // The whole subscription is replaced once, after the loop, rather than once per symbol.
-        sx = symbols.GetSymbolList();
-        _client.Symbols = sx;
+        _client.Symbols = symbols.GetSymbolList();
       }
     }
 
@@ -918,8 +915,7 @@ namespace EDS
           lbEnsign.Items.Add(sx);
         }
 
-        string ss = symbols.GetSymbolList();
-        _client.Symbols = ss;
+        _client.Symbols = symbols.GetSymbolList();
       }
     }
 
@@ -1026,7 +1022,7 @@ namespace EDS
         lock (log.SyncRoot)
         {
           log.Enqueue(GetTimeString() + ": " + e.Description);
-          log.Enqueue(GetTimeString() + ": APIClient Error: " + e.Description.ToString());
+          log.Enqueue(GetTimeString() + ": APIClient Error: " + e.Description);
         }
       }
       catch
@@ -1072,10 +1068,7 @@ namespace EDS
     //
     private void SubscribeSymbols()
     {
-      string s;
-
-      s = symbols.GetSymbolList();
-      _client.Symbols = s;
+      _client.Symbols = symbols.GetSymbolList();
     }
 
     /////////////////////////////////////
@@ -1084,10 +1077,10 @@ namespace EDS
     //
     private void GetVersionAndPath()
     {
-      string s, sEXE;
+      string sEXE;
 
       sEXE = Application.ExecutablePath.ToUpper();
-      edtPath.Text = sEXE.ToUpper();
+      edtPath.Text = sEXE;
       sName = Path.GetFileNameWithoutExtension(sEXE).ToUpper();
 
       // Under a debugger the name is forced to TDS, so SendIt tags packets with dwData 6.
@@ -1139,10 +1132,7 @@ namespace EDS
       if (File.Exists(sEXE))
       {
         // The version shown is the executable's last write time.
-        DateTime dt = File.GetLastWriteTime(sEXE);
-
-        s = dt.ToString("F");
-        edtVersion.Text = s;
+        edtVersion.Text = File.GetLastWriteTime(sEXE).ToString("F");
       }
     }
 
@@ -1152,12 +1142,7 @@ namespace EDS
     //
     private void SetTime()
     {
-      DateTime dt;
-      string s;
-
-      dt = DateTime.Now;
-      s = dt.ToString("F");
-      edtTime.Text = s;
+      edtTime.Text = DateTime.Now.ToString("F");
     }
 
     /////////////////////////////////////
@@ -1567,7 +1552,7 @@ namespace EDS
         sbClass = new StringBuilder(256);
 
         NativeMethods.GetClassName(hWnd, sbClass, sbClass.Capacity);
-        NativeMethods.GetWindowText((int)hWindow, sbName, sbName.Capacity);
+        NativeMethods.GetWindowText(hWnd, sbName, sbName.Capacity);
         int i = sbName.Length;
 
         if (i > 0)
@@ -1576,10 +1561,7 @@ namespace EDS
             // Only windows whose title exactly equals one of these two strings are added.
             if (ss.Equals("Ensign") || ss.Equals("Ensign 10"))
             {
-                string ssWindow;
-                ssWindow = hWindow.ToString() + " [" + ss + "]";
-
-                cmb.Items.Add(ssWindow);
+                cmb.Items.Add(hWindow.ToString() + " [" + ss + "]");
             }
         }
 
@@ -1638,10 +1620,8 @@ namespace EDS
     //    we will use this for timestamps in the log
     private string GetTimeString()
     {
-      DateTime dt = DateTime.Now;
-
       // 24-hour time with no date, used for log timestamps.
-      return dt.ToString("HH:mm:ss");
+      return DateTime.Now.ToString("HH:mm:ss");
     }
 
     /////////////////////////////////////
