@@ -63,7 +63,7 @@ namespace BarChart
                if (dt.IsDaylightSavingTime())
                    dt = dt.AddHours(-1);
 
-               lUTC = (dt.Ticks - dt1970.Ticks) / 10000000;
+               lUTC = (dt.Ticks - dt1970.Ticks) / TimeSpan.TicksPerSecond;
            }
            catch
            {
@@ -267,7 +267,7 @@ namespace BarChart
 
            TimeSpan ts = dtStopDateTime.Date - dtStartDateTime.Date;
 
-            DateTime dtLoop = new DateTime((dtStartDateTime.Year), (dtStartDateTime.Month), (dtStartDateTime.Day), 00, 00, 00); ;
+            DateTime dtLoop = new DateTime(dtStartDateTime.Year, dtStartDateTime.Month, dtStartDateTime.Day, 0, 0, 0);
            
            try
            {

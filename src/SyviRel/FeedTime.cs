@@ -28,7 +28,7 @@ namespace SyviRel
                 
                 // Ticks at UTC - Ticks at 1/1/1970 = Difference
                 // Equate a tick value to a second value by dividing 10,000,000
-                lUTC = (dt.Ticks - dt1970.Ticks) / 10000000;
+                lUTC = (dt.Ticks - dt1970.Ticks) / TimeSpan.TicksPerSecond;
             }
             catch
             {
