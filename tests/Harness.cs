@@ -121,19 +121,19 @@ namespace EDS.Tests
             Environment.SetEnvironmentVariable("EDS_WINDOWS", Path);
             for (int i = 0; i < titles.Length; i++)
             {
-                File.WriteAllText(Read(i), titles[i] + "\n");
+                File.WriteAllText(PathOf(i), titles[i] + "\n");
             }
         }
 
         // The file of the i-th window: its handle is 101 + i.
-        public string Read(int i)
+        public string PathOf(int i)
         {
             return System.IO.Path.Combine(Path, (101 + i).ToString());
         }
 
         public string Received(int i)
         {
-            return File.ReadAllText(Read(i));
+            return File.ReadAllText(PathOf(i));
         }
     }
 

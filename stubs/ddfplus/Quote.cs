@@ -27,12 +27,12 @@ namespace ddfplus
 
         internal static Dictionary<string, string> Attributes(string sLine)
         {
-            Dictionary<string, string> a = new Dictionary<string, string>();
+            Dictionary<string, string> attributes = new Dictionary<string, string>();
             foreach (Match m in Regex.Matches(sLine, "([\\w.]+)=\"([^\"]*)\""))
             {
-                a[m.Groups[1].Value] = m.Groups[2].Value;
+                attributes[m.Groups[1].Value] = m.Groups[2].Value;
             }
-            return a;
+            return attributes;
         }
 
         internal static Quote Parse(string sLine)
@@ -53,7 +53,7 @@ namespace ddfplus
             q.Element = f.Char("element");
             foreach (string sName in new string[] { "combined", "previous" })
             {
-                Fields s = new Fields(f.a, sName + ".");
+                Fields s = new Fields(f.attributes, sName + ".");
                 if (s.Any())
                 {
                     q.Sessions.Add(sName, Session.Parse(s));
@@ -120,18 +120,18 @@ namespace ddfplus
     // The attributes of one message, read with a prefix; a missing one reads as empty or zero.
     class Fields
     {
-        public Dictionary<string, string> a;
+        public Dictionary<string, string> attributes;
         string sPrefix;
 
         public Fields(Dictionary<string, string> attributes, string prefix)
         {
-            a = attributes;
+            this.attributes = attributes;
             sPrefix = prefix;
         }
 
         public bool Any()
         {
-            foreach (string sKey in a.Keys)
+            foreach (string sKey in attributes.Keys)
             {
                 if (sKey.StartsWith(sPrefix))
                 {
@@ -144,7 +144,7 @@ namespace ddfplus
         public string Text(string sName)
         {
             string s;
-            return a.TryGetValue(sPrefix + sName, out s) ? s : "";
+            return attributes.TryGetValue(sPrefix + sName, out s) ? s : "";
         }
 
         public double Number(string sName)
