@@ -876,7 +876,7 @@ namespace EDS
       // Apply to _client.Symbols
       {
         // The whole subscription is replaced once, after the loop, rather than once per symbol.
-        _client.Symbols = symbols.GetSymbolList();
+        SubscribeSymbols();
       }
     }
 
@@ -915,7 +915,7 @@ namespace EDS
           lbEnsign.Items.Add(sx);
         }
 
-        _client.Symbols = symbols.GetSymbolList();
+        SubscribeSymbols();
       }
     }
 
